@@ -361,6 +361,7 @@ namespace modele
             string lastGat = String.Empty;
             double sum = 0;
             int k = 0;
+            dataGV.Rows.Clear();
 
             try
             {
