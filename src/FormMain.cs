@@ -167,6 +167,15 @@ namespace modele
             {
                 nrObr = 0;
             }
+            // A run needs the open connection and shares it with no other run and no other
+            // database choice: "Uruchom" and "..." stay disabled until the worker has finished.
+            if (conn == null || conn.State != ConnectionState.Open)
+            {
+                SetCalculationStatus("Błąd!");
+                return;
+            }
+            cmdCalculation.Enabled = false;
+            cmdDataBase.Enabled = false;
             BeginCalculation();
         }
 
@@ -320,6 +329,9 @@ namespace modele
         /// </summary>
         void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            cmdCalculation.Enabled = true;
+            // "..." stays locked when the path came with the start-up argument (FormMain_Load)
+            cmdDataBase.Enabled = (dbPath == "");
             if (e.Cancelled)
             {
                 // Worker was cancelled
@@ -422,14 +434,13 @@ namespace modele
                 reader.Close();
 
                 command.CommandText = "SELECT SUM(pow) FROM m_tax WHERE r1>0";
-                // SUM over no matching rows gives a database null, and the double cast then
-                // throws, so control passes to the catch and lblEtat keeps its old text.
+                // SUM over no matching rows gives a database null, which counts as area 0.
                 object s1 = command.ExecuteScalar();
-                double e1 = Math.Round((double)s1, 2);
+                double e1 = (s1 != DBNull.Value) ? Math.Round((double)s1, 2) : 0;
                 // The second sum counts only rows whose r2 lies in (0, 10].
                 command.CommandText = "SELECT SUM(pow) FROM m_tax WHERE r2>0 AND r2<=10";
                 object s2 = command.ExecuteScalar();
-                double e2 = Math.Round((double)s2, 2);
+                double e2 = (s2 != DBNull.Value) ? Math.Round((double)s2, 2) : 0;
                 this.lblEtat.Text = "Etat powierzchniowy: " + e1.ToString() + "  Drugi nawrót: " + e2.ToString();
 
 
@@ -440,7 +451,7 @@ namespace modele
 
                 string error = e.Message.ToString(); // Message from the exception
                 Console.WriteLine("{0}", error);
-                Console.ReadLine();
+                System.Windows.Forms.MessageBox.Show(error, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -503,6 +514,8 @@ namespace modele
             if (!ExistsDataTable(conn, "f_arodes"))
             {
                 System.Windows.Forms.MessageBox.Show("Niewłaściwa baza danych. Brak tabeli 'f_arodes'.", "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                // a rejected database is not kept open for the calculation
+                conn.Close();
                 return false;
             }
             return true;

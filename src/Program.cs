@@ -245,7 +245,7 @@ namespace modele
                 Odl = sqr(Dx / (15.67 + 0.17 * Dx));
                 Odp = sqr(Dx / (7.26 + 0.29 * Dx));
             }
-            else if (species == "MD  ")
+            else if (species == "MD")
             {
                 Odl = sqr(Dx / (16.0 + 0.18 * Dx)) + 0.3;
                 Odp = sqr(Dx / (12.0 + 0.22 * Dx)) + 0.5;
@@ -329,15 +329,15 @@ namespace modele
                 {
                     negSq = -x * x;
                     result = negSq / 90.0;
-                    result += 0.0;
+                    result += 1.0 / 11.0;
                     result *= negSq;
-                    result = result / 5.0 + 0.0;
+                    result = result / 5.0 + 1.0 / 9.0;
                     result = result * negSq / 4.0;
-                    result += 0.0;
+                    result += 1.0 / 7.0;
                     result = result * negSq / 3.0;
-                    result += 0.0;
+                    result += 0.2;
                     result = result * negSq / 2.0;
-                    result += 0.0;
+                    result += 1.0 / 3.0;
                     result = result * negSq + 1.0;
                     result = result * x * 2.0;
                     result /= 1.77245385;
@@ -478,7 +478,7 @@ namespace modele
                 ww[g] = wi;
                 if (g == 1)
                 {
-                    aa = wi / 2000;
+                    aa = wi / 2000.0;
                     if (aa < 0.005)
                     {
                         aa = 0.005;
@@ -592,7 +592,7 @@ namespace modele
                     {
                         h[k] = 2.0;
                     }
-                    gtg = gat;
+                    ga[k] = gat;
                     ww[k] = wi;
                 }
             }
@@ -699,7 +699,7 @@ namespace modele
                         {
                             h[k] = 2.0;
                         }
-                        gtg = gat;
+                        ga[k] = gat;
                         ww[k] = wi;
                     }
                 }
@@ -777,6 +777,7 @@ namespace modele
                     rand2 = rng.Next(65536) / 65536.0;
                     for (t6 = 1; t6 <= count; t6++)
                     {
+                        k++;
                         rand1 = (rng.Next(65536) + 1) / 65536.0;
                         rand2 = rng.Next(65536) / 65536.0;
                         if (IsOdd(t6))
@@ -805,17 +806,18 @@ namespace modele
                         }
                         if (z[t6] < 1.0)
                         {
-                            d[t6] = 1.0;
+                            d[k] = 1.0;
                         }
                         else
                         {
-                            d[t6] = z[t6];
+                            d[k] = z[t6];
                         }
-                        h[t6] = sqr(d[t6] / (al + be * d[t6])) + 1.3 + ohd * normal;
-                        if (h[t6] < 2.0)
+                        h[k] = sqr(d[k] / (al + be * d[k])) + 1.3 + ohd * normal;
+                        if (h[k] < 2.0)
                         {
-                            h[t6] = 2.0;
+                            h[k] = 2.0;
                         }
+                        ga[k] = gat;
                     }
                 }
             }

@@ -357,6 +357,7 @@ namespace modele
 
                 taxUpdateCmd.ExecuteNonQuery();
             }
+            Dr.Close();
         }
 
         private static void oblTaxDrz(OleDbConnection conn, BackgroundWorker worker)
@@ -466,6 +467,7 @@ namespace modele
 
                 taxDrzUpdateCmd.ExecuteNonQuery();
             }
+            Dr.Close();
 
         }
 
@@ -566,13 +568,14 @@ namespace modele
 
                 // wyznaczenie zag_g w bieżącym roku j
                 Dr = psCmd.ExecuteReader();
+                // każdy rok zaczyna się bez wydzielenia z poprzedniego przebiegu
+                pvt = 0;
 
                 while (Dr.Read())
                 {
 
                     ain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
                     w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
-                    wg = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
                     gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
                     v = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
                     w1 = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
@@ -591,6 +594,8 @@ namespace modele
                             psUpdateCmd.ExecuteNonQuery();
                         }
                         pvt = ain;
+                        // wiek panujący nowego wydzielenia - dopiero po zapisie poprzedniego
+                        wg = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
                         s1 = v / Nma(gat, w + j, w1);
 
                     }
@@ -606,18 +611,21 @@ namespace modele
                     updatezag_gpar.Value = s1;
                     updatepilpar.Value = zg;
                     updater1par.Value = 1 + j;
-                    updater2par.Value = 1 + j + Ok(wg);
+                    updater2par.Value = 1 + j + Ok(wg + j);
                     psUpdateCmd.ExecuteNonQuery();
                 }
 
                 Dr.Close();
             }
 
+            // SUM bez żadnego wydzielenia daje NULL - wtedy powierzchnia 0
             psCmd.CommandText = "SELECT SUM(pow) FROM m_tax WHERE r1>0 AND r2<=10";
-            double A3 = (double)psCmd.ExecuteScalar();
+            object sA3 = psCmd.ExecuteScalar();
+            double A3 = (sA3 != DBNull.Value) ? (double)sA3 : 0;
 
             psCmd.CommandText = "SELECT SUM(pow) FROM m_tax WHERE r1>0 AND r2>10";
-            double A4 = (double)psCmd.ExecuteScalar();
+            object sA4 = psCmd.ExecuteScalar();
+            double A4 = (sA4 != DBNull.Value) ? (double)sA4 : 0;
 
             return (A3 * 2 + A4) / 10;
         }
@@ -716,12 +724,13 @@ namespace modele
 
                 // wyznaczenie zag_g w bieżącym roku j
                 Dr = psCmd.ExecuteReader();
+                // każdy rok zaczyna się bez wydzielenia z poprzedniego przebiegu
+                ain = 0;
 
                 while (Dr.Read())
                 {
                     ain1 = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
                     w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
-                    wa = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
                     string gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
                     double v = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
                     double w10 = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
@@ -739,6 +748,8 @@ namespace modele
                         }
 
                         ain = ain1;
+                        // wiek panujący nowego wydzielenia - dopiero po zapisie poprzedniego
+                        wa = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
 
                         s1 = v / Nma(gat, w + j, w10);
 
@@ -929,6 +940,7 @@ namespace modele
                 }
 
             }
+            Dr.Close();
 
             if (zgt > 1) zgt = 1;
 
@@ -954,10 +966,8 @@ namespace modele
             {
                 res = 0.1;
             }
-            ldt = (int)Math.Round(nmaxt * aat);
-
-            nup = (int)Math.Round(ldt * pdp / 100);
-            nuo = (int)Math.Round(ldt * res / 100);
+            nup = (int)Math.Round(nmaxt * aat * pdp / 100);
+            nuo = (int)Math.Round(nmaxt * aat * res / 100);
 
             if (nup > npan)
             {
@@ -1048,6 +1058,7 @@ namespace modele
                 }
 
             }
+            Dr.Close();
 
         }
 
@@ -1056,7 +1067,7 @@ namespace modele
             OleDbDataReader Dr = null;
 
             // określenie ile drzew danego gatunku będzie usunięta w ramach pielęgnowania 
-            OleDbCommand selDrzCmd = new OleDbCommand("SELECT m_tax.arodes_int_num, nr, npan FROM (m_tax INNER JOIN m_pow_pr ON m_tax.arodes_int_num = m_pow_pr.arodes_int_num) WHERE r1 = " + r.ToString() + " OR r2 = " + r.ToString() + " AND ru IS NOT NULL AND rs IS NOT NULL  ORDER BY m_tax.arodes_int_num, c DESC;", conn);
+            OleDbCommand selDrzCmd = new OleDbCommand("SELECT m_tax.arodes_int_num, nr, npan FROM (m_tax INNER JOIN m_pow_pr ON m_tax.arodes_int_num = m_pow_pr.arodes_int_num) WHERE (r1 = " + r.ToString() + " OR r2 = " + r.ToString() + ") AND ru IS NULL AND rs IS NULL  ORDER BY m_tax.arodes_int_num, c DESC;", conn);
 
             OleDbCommand ldUpdCmd = new OleDbCommand("UPDATE m_pow_pr SET kr = @kr\r\n" +
 "                    WHERE arodes_int_num = @ain AND nr = @nr;", conn);
@@ -1099,6 +1110,7 @@ namespace modele
                 updatenrpar.Value = nr;
                 ldUpdCmd.ExecuteNonQuery();
             }
+            Dr.Close();
 
         }
 
@@ -1176,6 +1188,7 @@ namespace modele
                 }
 
             }
+            Dr.Close();
 
             if (sumposldge > 1) sumposldge = 1;
             sumpospow = sumpospow * Math.Pow(sumposldge, 7);
@@ -1232,6 +1245,7 @@ namespace modele
                     indo++;
                 }
             }
+            Dr.Close();
 
         }
 
@@ -1432,6 +1446,7 @@ namespace modele
                 taxUpdateCmd.ExecuteNonQuery();
 
             }
+            Dr.Close();
         }
 
         public static bool IsOdd(int intValue)
@@ -2275,7 +2290,7 @@ namespace modele
                     if (d < 7)
                         Nfm = 0;
                     else
-                        Nfm = sqr(-0.123182 + 0.00917243 * d) + 4.39076E-05 * Math.Pow(d, 1.8962) * h / (pi * d * d * h);
+                        Nfm = (sqr(-0.123182 + 0.00917243 * d) + 4.39076E-05 * Math.Pow(d, 1.8962) * h) / (pi * d * d * h);
                     break;
                 case "MD":
                     if (d < 7)
@@ -2287,7 +2302,7 @@ namespace modele
                     if (d < 7)
                         Nfm = 0;
                     else
-                        Nfm = 0.0000528682 * Math.Pow(d, 1.86857) * Hx / (pi * d * d * h);
+                        Nfm = 0.0000528682 * Math.Pow(d, 1.86857) * h / (pi * d * d * h);
                     break;
                 case "GB":
                     if (d < 7)
@@ -2345,7 +2360,7 @@ namespace modele
                 string gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
                 int w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 double pok = (Dr["d"] != DBNull.Value) ? (double)Dr["d"] : 0;
-                double poh = (Dr["d"] != DBNull.Value) ? (double)Dr["d"] : 0;
+                double poh = (Dr["h"] != DBNull.Value) ? (double)Dr["h"] : 0;
                 int lda = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
                 double ps1 = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
                 double ps2 = (Dr["s_d2h_2"] != DBNull.Value) ? (double)Dr["s_d2h_2"] : 0;
@@ -2355,7 +2370,8 @@ namespace modele
                 int n = lda;
 
                 double mean = s1 / n;
-                double std = Math.Sqrt((s2 - s1 * s1 / n) / (n - 1));
+                // jedno drzewo - bez rozrzutu, jak w OblWskCw
+                double std = (n == 1) ? 0 : Math.Sqrt((s2 - s1 * s1 / n) / (n - 1));
 
                 double f = rnd.NextDouble();
                 double g = rnd.NextDouble();
@@ -2367,7 +2383,7 @@ namespace modele
                     nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Sin(2 * Math.PI * g);
 
                 // obliczenie C dla drzewa
-                double aa = (pok * pok * poh - mean) / std;
+                double aa = (std == 0) ? 0 : (pok * pok * poh - mean) / std;
 
                 double c = aa - nor;
 
@@ -2376,6 +2392,7 @@ namespace modele
                 updatenrpar.Value = nr;
                 psUpdateCmd.ExecuteNonQuery();
             }
+            Dr.Close();
 
         }
 
@@ -2421,7 +2438,7 @@ namespace modele
                 string gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
                 int w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 double pok = (Dr["d"] != DBNull.Value) ? (double)Dr["d"] : 0;
-                double poh = (Dr["d"] != DBNull.Value) ? (double)Dr["d"] : 0;
+                double poh = (Dr["h"] != DBNull.Value) ? (double)Dr["h"] : 0;
                 int lda = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
                 double ps1 = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
                 double ps2 = (Dr["s_d2h_2"] != DBNull.Value) ? (double)Dr["s_d2h_2"] : 0;
@@ -2518,6 +2535,7 @@ namespace modele
                 updatenrpar.Value = nr;
                 psUpdateCmd.ExecuteNonQuery();
             }
+            Dr.Close();
 
         }
 
@@ -2798,6 +2816,7 @@ namespace modele
                 updatenrpar.Value = nr;
                 ldUpdCmd.ExecuteNonQuery();
             }
+            Dr.Close();
         }
 
         private static void Piersnice(string gt, int wi, double Bi, double zag, double nlp, 
@@ -3622,6 +3641,9 @@ namespace modele
                 case "SO.B":
                 case "SO.C":
                 case "SO.S":
+                case "SO.WE":
+                case "SO.K":
+                case "SO.L":
                     SpeciesCd = "SO";
                     break;
                 case "DB.S":

@@ -11,6 +11,9 @@ namespace modele.Tests
         public void WholeDistrictRunFillsTheGridAndTheQuota()
         {
             string db = Harness.SampleDatabase();
+            // an aspen and a linden among the species, for their volume functions
+            Harness.Query(db, "UPDATE f_storey_species SET species_cd = 'OS' WHERE arodes_int_num = 203 AND species_nr = 2");
+            Harness.Query(db, "UPDATE f_storey_species SET species_cd = 'LP' WHERE arodes_int_num = 104 AND species_nr = 2");
             Harness.RunMain(new[] { db }, form =>
             {
                 Assert.Equal("Obliczenia zakończone", Harness.Calculate(form));
@@ -19,6 +22,39 @@ namespace modele.Tests
                 Assert.Equal(Harness.Query(db, "SELECT COUNT(*) FROM f_sample_record"), Harness.Query(db, "SELECT COUNT(*) FROM m_pow_pr WHERE nr > 1000"));
                 Assert.Equal(0L, Harness.Query(db, "SELECT COUNT(*) FROM m_tab_klw WHERE gat NOT IN (SELECT species_cd FROM f_storey_species)"));
                 AssertResult(form, db);
+
+                // thinning ranks living trees only: a tree dead by its stand's first pass gets no kr
+                Assert.Equal(0L, Harness.Query(db, "SELECT COUNT(*) FROM m_pow_pr p JOIN m_tax t ON t.arodes_int_num = p.arodes_int_num WHERE p.rs <= t.r1 AND p.kr IS NOT NULL"));
+
+                // a generated tree's volume from its own d and h: aspen (v = (a + b d)² + c d^1.8962 h)
+                // and linden (v = c d^1.86857 h)
+                string trees = "FROM m_pow_pr WHERE gat IN ('OS', 'LP') AND d >= 7 AND nr < 1000";
+                Assert.Equal(2L, Harness.Query(db, "SELECT COUNT(DISTINCT gat) " + trees));
+                using (SqliteConnection conn = new SqliteConnection("Data Source=" + db))
+                {
+                    conn.Open();
+                    using (SqliteDataReader reader = new SqliteCommand("SELECT gat, d, h, v " + trees, conn).ExecuteReader())
+                        while (reader.Read())
+                        {
+                            double d = reader.GetDouble(1), h = reader.GetDouble(2);
+                            double v = reader.GetString(0) == "OS"
+                                ? Math.Pow(-0.123182 + 0.00917243 * d, 2) + 4.39076E-05 * Math.Pow(d, 1.8962) * h
+                                : 0.0000528682 * Math.Pow(d, 1.86857) * h;
+                            Assert.Equal(v, reader.GetDouble(3), 9);
+                        }
+                }
+            });
+        }
+
+        [Fact]
+        public void DistrictPastRotationAgeEndsWithNoQuota()
+        {
+            string db = Harness.SampleDatabase();
+            Harness.Query(db, "UPDATE f_arodes SET rotation_age = 10");
+            Harness.RunMain(new[] { db }, form =>
+            {
+                Assert.Equal("Obliczenia zakończone", Harness.Calculate(form));
+                Assert.Equal("Etat powierzchniowy: 0  Drugi nawrót: 0", Harness.Get<Label>(form, "lblEtat").Text);
             });
         }
 
@@ -37,6 +73,8 @@ namespace modele.Tests
                 Assert.Equal(Harness.Query(db, "SELECT SUM(volume) FROM warstwa_strat_t WHERE nr_obrebu = 1"), Harness.Query(db, "SELECT SUM(zas) FROM m_zas_klw_inw"));
                 AssertResult(form, db);
                 string subArea = Harness.Get<Label>(form, "lblEtat").Text;
+                // the path from the start-up argument stays locked after the run
+                Assert.False(Harness.Get<Button>(form, "cmdDataBase").Enabled);
 
                 // a second run in the same window, now for the whole district
                 Harness.Get<RadioButton>(form, "rbNadl").Checked = true;
@@ -52,12 +90,19 @@ namespace modele.Tests
         [Fact]
         public void RunWithoutADatabaseSaysSoAndTheWindowStaysUsable()
         {
+            string withoutStands = Harness.SampleDatabase();
+            Harness.Query(withoutStands, "DROP TABLE f_arodes");
             Harness.RunMain(new string[0], form =>
             {
                 Assert.Equal("Błąd!", Harness.Calculate(form));
                 Assert.False(Harness.Get<DataGridView>(form, "dataGV").Visible);
                 Assert.True(Harness.Get<Button>(form, "cmdCalculation").Enabled);
                 Assert.Equal("Błąd!", Harness.Calculate(form));
+
+                // a database that "..." rejected is not one to run on
+                Harness.MessageBoxes(() => Harness.Call(form, "ConnectDataBase", withoutStands));
+                Assert.Equal("Błąd!", Harness.Calculate(form));
+                Assert.Equal(0L, Harness.Query(withoutStands, "SELECT COUNT(*) FROM sqlite_master WHERE name = 'm_tax'"));
             });
         }
 

@@ -38,6 +38,11 @@ namespace modele.Tests
                     Assert.StartsWith("Błąd: Błąd połączenia z bazą danych. ", boxes[0]);
                 }
                 Assert.False(File.Exists(missing));
+
+                // the picked database is the one a run works on; "..." waits for the run's end
+                Assert.Empty(Harness.MessageBoxes(() => Harness.Call(form, "ConnectDataBase", good)));
+                Assert.Equal("Obliczenia zakończone", Harness.Calculate(form));
+                Assert.True(Harness.Get<Button>(form, "cmdDataBase").Enabled);
             });
         }
     }

@@ -100,13 +100,15 @@ namespace modele.Tests
 
         /// <summary>
         /// Clicks "Uruchom" and keeps the message loop going until the worker's completion handler
-        /// has set its final label.
+        /// has set its final label; "Uruchom" and "..." are disabled while the worker runs.
         /// </summary>
         public static string Calculate(FormMain form)
         {
             Label status = Get<Label>(form, "lblCalculation");
+            Button run = Get<Button>(form, "cmdCalculation");
             status.Text = "";
-            Get<Button>(form, "cmdCalculation").PerformClick();
+            run.PerformClick();
+            Assert.True(status.Text == "Błąd!" || !run.Enabled && !Get<Button>(form, "cmdDataBase").Enabled, "a second run or database can start during this run");
             DateTime end = DateTime.Now.AddMinutes(3);
             while (status.Text != "Obliczenia zakończone" && status.Text != "Błąd!" && status.Text != "Obliczenia przerwane")
             {
@@ -114,6 +116,7 @@ namespace modele.Tests
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
+            Assert.True(run.Enabled);
             return status.Text;
         }
 
