@@ -3106,14 +3106,14 @@ namespace modele
         private static void Rozklad(OleDbConnection conn, BackgroundWorker worker)
         {
             string gat;
-            int pran2, wi, iqbn, ind1;
+            int t, wi, pvt, nr;
 
-            double R1;
-            int ind, Dg;
-            double N, wyqo, brdt1, Hm, Zn, zw, zg;
-            double U, U1, U2, oblm;
+            double h;
+            int ain, nlp;
+            double d100, np, dg, hg, be, al, ohd;
+            double f, g, nor, dlos;
 
-            double wqm, nl, Odl, Odp, wdlp;
+            double dom, nl, Odl, Odp, d;
 
             Random rnd = new Random();
             OleDbDataReader Dr = null;
@@ -3159,8 +3159,8 @@ namespace modele
                 insCmd.Parameters.Add(rozV);
                 insCmd.Parameters.Add(rozVT);
 
-                iqbn = 0;
-                ind1 = 0;
+                pvt = 0;
+                nr = 0;
 
                 //  Obsługa paska postępu
                 OleDbCommand countCmd = new OleDbCommand("SELECT COUNT(m_tax.arodes_int_num) \r\n" +
@@ -3181,24 +3181,24 @@ namespace modele
                         worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
                     }
 
-                    ind = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
-                    double WK = (Dr["a"] != DBNull.Value) ? (double)Dr["a"] : 0;
+                    ain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
+                    double a = (Dr["a"] != DBNull.Value) ? (double)Dr["a"] : 0;
                     wi = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                     gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
-                    wqm = (Dr["dom"] != DBNull.Value) ? (double)Dr["dom"] : 0;
-                    N = (Dr["d100"] != DBNull.Value) ? (double)Dr["d100"] : 0;
+                    dom = (Dr["dom"] != DBNull.Value) ? (double)Dr["dom"] : 0;
+                    d100 = (Dr["d100"] != DBNull.Value) ? (double)Dr["d100"] : 0;
                     nl = (Dr["nl"] != DBNull.Value) ? (int)Dr["nl"] : 0;
-                    wyqo = (Dr["np"] != DBNull.Value) ? (int)Dr["np"] : 0;
-                    Dg = (Dr["nlp"] != DBNull.Value) ? (int)Dr["nlp"] : 0;
-                    brdt1 = (Dr["dg"] != DBNull.Value) ? (double)Dr["dg"] : 0;
-                    Hm = (Dr["hg"] != DBNull.Value) ? (double)Dr["hg"] : 0;
+                    np = (Dr["np"] != DBNull.Value) ? (int)Dr["np"] : 0;
+                    nlp = (Dr["nlp"] != DBNull.Value) ? (int)Dr["nlp"] : 0;
+                    dg = (Dr["dg"] != DBNull.Value) ? (double)Dr["dg"] : 0;
+                    hg = (Dr["hg"] != DBNull.Value) ? (double)Dr["hg"] : 0;
                     Odl = (Dr["odl"] != DBNull.Value) ? (double)Dr["odl"] : 0;
                     Odp = (Dr["odp"] != DBNull.Value) ? (double)Dr["odp"] : 0;
 
-                    if (iqbn != ind)
+                    if (pvt != ain)
                     {
-                        iqbn = ind;
-                        ind1 = 0;
+                        pvt = ain;
+                        nr = 0;
                     }
 
                     if (wi < 4)
@@ -3206,52 +3206,52 @@ namespace modele
 
 
                     // Obliczenie współczynników krzywej Hm - Dm
-                    Kwys(gat, N, Hm, out Zn, out zw);
-                    OdWys(gat, N, Hm, out zg);
+                    Kwys(gat, d100, hg, out be, out al);
+                    OdWys(gat, d100, hg, out ohd);
 
-                    for (pran2 = 1; pran2 <= Dg; pran2++)
+                    for (t = 1; t <= nlp; t++)
                     {
 
-                        U = rnd.NextDouble();
-                        U1 = rnd.NextDouble();
+                        f = rnd.NextDouble();
+                        g = rnd.NextDouble();
 
-                        if (IsOdd(pran2))
-                            U2 = Math.Sqrt(-2 * System.Math.Log(U)) * Math.Cos(2 * Math.PI * U1);
+                        if (IsOdd(t))
+                            nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Cos(2 * Math.PI * g);
                         else
-                            U2 = Math.Sqrt(-2 * System.Math.Log(U)) * Math.Sin(2 * Math.PI * U1);
+                            nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Sin(2 * Math.PI * g);
 
-                        if (U2 > 3) U2 = 3;
-                        if (U2 < -3) U2 = -3;
+                        if (nor > 3) nor = 3;
+                        if (nor < -3) nor = -3;
 
-                        if (pran2 <= nl)
-                            oblm = wqm - Math.Abs(U2) * Odl;
+                        if (t <= nl)
+                            dlos = dom - Math.Abs(nor) * Odl;
                         else
-                            oblm = wqm + Math.Abs(U2) * Odp;
+                            dlos = dom + Math.Abs(nor) * Odp;
 
-                        if (oblm < 1)
-                            wdlp = 1;
+                        if (dlos < 1)
+                            d = 1;
                         else
-                            wdlp = oblm;
+                            d = dlos;
 
-                        R1 = sqr(wdlp / (zw + Zn * wdlp)) + 1.3 + zg * U2;
+                        h = sqr(d / (al + be * d)) + 1.3 + ohd * nor;
 
-                        if (R1 < 2) R1 = 2;
+                        if (h < 2) h = 2;
 
-                        double wdpp1 = Miazszosc(gat, wdlp, R1, N, Hm);
+                        double v = Miazszosc(gat, d, h, d100, hg);
 
-                        double r1 = fVq(wdlp, R1, N, Hm, gat, "s");
+                        double vt = fVq(d, h, d100, hg, gat, "s");
 
-                        ind1++;
-                        insCmd.Parameters["@ain"].Value = ind;
-                        insCmd.Parameters["@nr"].Value = ind1;
+                        nr++;
+                        insCmd.Parameters["@ain"].Value = ain;
+                        insCmd.Parameters["@nr"].Value = nr;
                         insCmd.Parameters["@Gat"].Value = gat;
                         insCmd.Parameters["@Wiek"].Value = wi;
-                        insCmd.Parameters["@D_p"].Value = wdlp;
-                        insCmd.Parameters["@D"].Value = wdlp;
-                        insCmd.Parameters["@H_p"].Value = R1;
-                        insCmd.Parameters["@H"].Value = R1;
-                        insCmd.Parameters["@V"].Value = wdpp1;
-                        insCmd.Parameters["@VT"].Value = r1;
+                        insCmd.Parameters["@D_p"].Value = d;
+                        insCmd.Parameters["@D"].Value = d;
+                        insCmd.Parameters["@H_p"].Value = h;
+                        insCmd.Parameters["@H"].Value = h;
+                        insCmd.Parameters["@V"].Value = v;
+                        insCmd.Parameters["@VT"].Value = vt;
                         insCmd.ExecuteNonQuery();
                     }
 
