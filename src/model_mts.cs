@@ -2822,16 +2822,16 @@ namespace modele
         private static void Piersnice(string gt, int wi, double Bi, double zag, double nlp, 
                                       out double d100, out double Dom, out double nl, out double np, out double Odl, out double Odp)
         {
-            double wyqp, a, b, wqa1, wqr;
-            int pran1, pran2;
-            double[] klran = new double[100];
-            double[] sklran = new double[100];
-            double[] proc = new double[100];
-            double ldg, ldoz;
+            double a, b, zg, d, s1, s2;
+            int w13, k;
+            double[] granice = new double[100];
+            double[] srodki = new double[100];
+            double[] ldKl = new double[100];
+            double xDol, xGor;
 
-            wqr = zag;
-            if (wqr > 1) wqr = 1;
-            if (wqr < 0.5) wqr = 0.5;
+            zg = zag;
+            if (zg > 1) zg = 1;
+            if (zg < 0.5) zg = 0.5;
             a = -15.9 + 9.2 * Math.Sqrt(Bi);
             b = 10 + 1.5 * Bi;
 
@@ -2882,86 +2882,84 @@ namespace modele
                     b = 1.5 * a;
                     break;
             }
-            wqa1 = a + (b - a) * (1 - Math.Sqrt(wqr));
-            pran1 = GetSelectionAge(gt, wi, Bi);
-            d100 = (wqa1 * GetDiameterRatio(gt, pran1));
-            double wqjK = 1;
+            d = a + (b - a) * (1 - Math.Sqrt(zg));
+            w13 = GetSelectionAge(gt, wi, Bi);
+            d100 = d * GetDiameterRatio(gt, w13);
+            double udz = 1;
             OdlOdp(gt, d100, out Odl, out Odp);
-            wyqp = (double)nlp * Odl / (Odl + Odp);
-            nl = (int)Math.Round(wyqp);
+            nl = (int)Math.Round(nlp * Odl / (Odl + Odp));
             np = nlp - nl;
-            wqr = 0;
-            wqa1 = 0;
-            double ldsr = 0;
-            double wszesci = Math.Round(100 * wqjK);
-            if (wszesci > nlp) wszesci = nlp;
+            s1 = 0;
+            s2 = 0;
+            double ld = 0;
+            double ldMax = Math.Round(100 * udz);
+            if (ldMax > nlp) ldMax = nlp;
             double delta;
             if (3 * (Odl + Odp) > 23)
                 delta = 1;
             else
                 delta = 0.5;
 
-            pran2 = 1;
-            klran[pran2] = (int)(3 * Odp) + 1;
-            double ldoz2 = klran[pran2] / Odp;
-            ldoz = ldoz2;
+            k = 1;
+            granice[k] = (int)(3 * Odp) + 1;
+            xGor = granice[k] / Odp;
 
-            while (klran[pran2] - delta > 0 && ldsr < wszesci)
+            while (granice[k] - delta > 0 && ld < ldMax)
             {
-                klran[pran2 + 1] = klran[pran2] - delta;
-                ldg = klran[pran2 + 1] / Odp;
-                sklran[pran2] = (klran[pran2] - delta / 2);
-                proc[pran2] = Math.Round(2 * np * PKNorm(ldg, ldoz));
-                ldsr = ldsr + proc[pran2];
-                wqr = wqr + sklran[pran2] * proc[pran2];
-                wqa1 = wqa1 + sklran[pran2] * sklran[pran2] * proc[pran2];
-                ldoz = ldg;
-                pran2 = pran2 + 1;
+                granice[k + 1] = granice[k] - delta;
+                xDol = granice[k + 1] / Odp;
+                srodki[k] = granice[k] - delta / 2;
+                ldKl[k] = Math.Round(2 * np * PKNorm(xDol, xGor));
+                ld = ld + ldKl[k];
+                s1 = s1 + srodki[k] * ldKl[k];
+                s2 = s2 + srodki[k] * srodki[k] * ldKl[k];
+                xGor = xDol;
+                k = k + 1;
             }
 
-            if (ldsr < wszesci)
+            if (ld < ldMax)
             {
-                klran[pran2 + 1] = klran[pran2] - delta;
-                ldg = klran[pran2 + 1] / Odp;
-                sklran[pran2] = klran[pran2] - delta / 2;
-                proc[pran2] = Math.Round(2 * (PKNorm(ldg, 0) * nl + PKNorm(0, ldoz) * np));
-                ldsr = ldsr + proc[pran2];
-                wqr = wqr + sklran[pran2] * proc[pran2];
-                wqa1 = wqa1 + sklran[pran2] * sklran[pran2] * proc[pran2];
-                ldoz = ldg;
-                pran2 = pran2 + 1;
+                granice[k + 1] = granice[k] - delta;
+                xDol = granice[k + 1] / Odp;
+                srodki[k] = granice[k] - delta / 2;
+                ldKl[k] = Math.Round(2 * (PKNorm(xDol, 0) * nl + PKNorm(0, xGor) * np));
+                ld = ld + ldKl[k];
+                s1 = s1 + srodki[k] * ldKl[k];
+                s2 = s2 + srodki[k] * srodki[k] * ldKl[k];
+                xGor = xDol;
+                k = k + 1;
             }
 
-            while (ldsr < wszesci && proc[pran2 - 1] > 0)
+            while (ld < ldMax && ldKl[k - 1] > 0)
             {
-                klran[pran2 + 1] = klran[pran2] - delta;
-                ldg = klran[pran2 + 1] / Odl;
-                sklran[pran2] = klran[pran2] - delta / 2;
-                proc[pran2] = Math.Round(2 * PKNorm(ldg, ldoz) * nl);
-                ldsr = ldsr + proc[pran2];
-                wqr = wqr + sklran[pran2] * proc[pran2];
-                wqa1 = wqa1 + sklran[pran2] * sklran[pran2] * proc[pran2];
-                ldoz = ldg;
-                pran2 = pran2 + 1;
+                granice[k + 1] = granice[k] - delta;
+                xDol = granice[k + 1] / Odl;
+                srodki[k] = granice[k] - delta / 2;
+                ldKl[k] = Math.Round(2 * PKNorm(xDol, xGor) * nl);
+                ld = ld + ldKl[k];
+                s1 = s1 + srodki[k] * ldKl[k];
+                s2 = s2 + srodki[k] * srodki[k] * ldKl[k];
+                xGor = xDol;
+                k = k + 1;
             }
 
-            pran2 = pran2 - 1;
+            k = k - 1;
 
-            if (ldsr > wszesci)
+            if (ld > ldMax)
             {
-                wqr = wqr - (ldsr - wszesci) * sklran[pran2];
-                wqa1 = wqa1 - (ldsr - wszesci) * sklran[pran2] * sklran[pran2];
-                ldsr = wszesci;
+                s1 = s1 - (ld - ldMax) * srodki[k];
+                s2 = s2 - (ld - ldMax) * srodki[k] * srodki[k];
+                ld = ldMax;
             }
 
-            if (ldsr < 1)
+            if (ld < 1)
             {
-                ldsr = 1;
+                ld = 1;
             }
 
-            wqr = wqr / ldsr;
-            wqa1 = wqa1 / ldsr;
-            Dom = (Math.Sqrt(wqr * wqr - wqa1 + d100 * d100) - wqr);
+            s1 = s1 / ld;
+            s2 = s2 / ld;
+            Dom = Math.Sqrt(s1 * s1 - s2 + d100 * d100) - s1;
 
         }
 
