@@ -841,9 +841,6 @@ namespace modele
             int ldt = 0;
             int npan, nup, nuo;
 
-            OleDbCommand cmd = new OleDbCommand();
-            cmd.Connection = conn;
-
             Dr = selLdCmd.ExecuteReader();
 
             while (Dr.Read())
@@ -1013,9 +1010,6 @@ namespace modele
             int inup = 0, indo = 0;
             int i = 0;
 
-            OleDbCommand cmd = new OleDbCommand();
-            cmd.Connection = conn;
-
             Dr = selDrzCmd.ExecuteReader();
 
             while (Dr.Read())
@@ -1083,9 +1077,6 @@ namespace modele
             int ain, nr, npan, inpan = 0;
             int i = 0;
             string kr;
-
-            OleDbCommand cmd = new OleDbCommand();
-            cmd.Connection = conn;
 
             Dr = selDrzCmd.ExecuteReader();
 
@@ -1550,7 +1541,6 @@ namespace modele
 
         private static double Bonitacja(string gt, int wi, double h100)
         {
-            double botp;
             double boniH = h100 / GetAgeHeightRatio(gt, wi);
             int ki_boni = 6;
 
@@ -1612,14 +1602,12 @@ namespace modele
             if (ki_boni == 6 && boniH > 20)
                 boniH = 20;
 
-            botp = boniH;
-            return botp;
+            return boniH;
         }
 
 
         private static double WsH(string gt, int wi, double Bi, double Zg)
         {
-            double bitp;
             double waspm;
             double Bm;
             double B;
@@ -1702,14 +1690,12 @@ namespace modele
                 waspm = 1;
 
             WqAH = GetAgeHeightRatio(gt, wi + 1) / GetAgeHeightRatio(gt, wi);
-            bitp = 1 + (WqAH - 1) * Bm * waspm;
-            return bitp;
+            return 1 + (WqAH - 1) * Bm * waspm;
         }
 
 
         public static int GetSelectionAge(string gt, int wi, double Bo)
         {
-            int dlw13tp;
             double A, A15;
             A15 = 0;
 
@@ -1732,13 +1718,11 @@ namespace modele
                 }
             }
 
-            dlw13tp = (int)A15;
-            return dlw13tp;
+            return (int)A15;
         }
 
         public static double GetDiameterRatio(string gt, int wp)
         {
-            double adtp;
             double wq = wp;
             double wz = 23;
             double pz = Math.Pow(100, 1.4) / (Math.Pow(100, 1.4) + 35);
@@ -1813,17 +1797,12 @@ namespace modele
 
             }
 
-            adtp = R;
-            return adtp;
+            return R;
         }
 
         private static double WsD(string gt, int w1, double Bi, double d100)
         {
-            double wdtp;
-            double adzW;
-            adzW = GetDiameterRatio(gt, w1 + 1) / GetDiameterRatio(gt, w1);
-            wdtp = adzW;
-            return wdtp;
+            return GetDiameterRatio(gt, w1 + 1) / GetDiameterRatio(gt, w1);
         }
 
         private static int Nma(string gt, int wi, double Bi)
@@ -2334,8 +2313,6 @@ namespace modele
         {
             Random rnd = new Random();
 
-            OleDbCommand cmd = new OleDbCommand();
-            cmd.Connection = conn;
             OleDbDataReader Dr = null;
 
             OleDbCommand selLdCmd = new OleDbCommand("SELECT m_sum_pow_pr.arodes_int_num, gat, wiek, nr, ld, s_d2h, s_d2h_2, d, h FROM m_tax INNER JOIN (m_sum_pow_pr INNER JOIN m_pow_pr ON m_sum_pow_pr.arodes_int_num = m_pow_pr.arodes_int_num) ON m_tax.arodes_int_num = m_sum_pow_pr.arodes_int_num WHERE (r1 = " + r.ToString() + " OR r2 = " + r.ToString() + ") AND ru IS NULL AND rs IS NULL ORDER BY m_tax.arodes_int_num, nr;", conn);
@@ -2361,13 +2338,9 @@ namespace modele
                 int w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 double pok = (Dr["d"] != DBNull.Value) ? (double)Dr["d"] : 0;
                 double poh = (Dr["h"] != DBNull.Value) ? (double)Dr["h"] : 0;
-                int lda = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
-                double ps1 = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
-                double ps2 = (Dr["s_d2h_2"] != DBNull.Value) ? (double)Dr["s_d2h_2"] : 0;
-                double s1 = ps1; 
-                double s2 = ps2;
-
-                int n = lda;
+                int n = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
+                double s1 = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
+                double s2 = (Dr["s_d2h_2"] != DBNull.Value) ? (double)Dr["s_d2h_2"] : 0;
 
                 double mean = s1 / n;
                 // jedno drzewo - bez rozrzutu, jak w OblWskCw
@@ -2439,12 +2412,9 @@ namespace modele
                 int w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 double pok = (Dr["d"] != DBNull.Value) ? (double)Dr["d"] : 0;
                 double poh = (Dr["h"] != DBNull.Value) ? (double)Dr["h"] : 0;
-                int lda = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
-                double ps1 = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
-                double ps2 = (Dr["s_d2h_2"] != DBNull.Value) ? (double)Dr["s_d2h_2"] : 0;
-                double s1 = ps1; 
-                double s2 = ps2; 
-                double n = lda;
+                double n = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
+                double s1 = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
+                double s2 = (Dr["s_d2h_2"] != DBNull.Value) ? (double)Dr["s_d2h_2"] : 0;
                 double mean = s1 / n;
 
                 double std;
@@ -3049,7 +3019,6 @@ namespace modele
 
         private static double erf(double x)
         {
-            double wyerf;
             double d, s1;
             if (x > 13)
                 d = 1;
@@ -3096,8 +3065,7 @@ namespace modele
             }
 
 
-            wyerf = d;
-            return wyerf;
+            return d;
         }
 
        
