@@ -68,7 +68,7 @@ namespace modele
         private static void Piersnice(String gt, int wi, double Bi)
         {
             double maxCount, lowBound, highBound, sum, sumSq, total, width, share, xLow, xHigh, diameter, density;
-            int cls, selAge;
+            int cls, breastHeightAge;
             double[] edges = new double[101];
             double[] centres = new double[101];
             double[] freq = new double[101];
@@ -125,8 +125,8 @@ namespace modele
                 highBound = 1.5 * lowBound;
             }
             diameter = lowBound + (highBound - lowBound) * (1.0 - Math.Sqrt(density));
-            selAge = model_mts.GetSelectionAge(gt, wi, Bi);
-            d100 = diameter * model_mts.GetDiameterRatio(gt, selAge);
+            breastHeightAge = model_mts.GetBreastHeightAge(gt, wi, Bi);
+            d100 = diameter * model_mts.GetDiameterRatio(gt, breastHeightAge);
             share = 1.0;
             OdlOdp(gt, d100);
             sum = nlp * Odl / (Odl + Odp);

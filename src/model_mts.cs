@@ -1694,31 +1694,31 @@ namespace modele
         }
 
 
-        public static int GetSelectionAge(string gt, int wi, double Bo)
+        public static int GetBreastHeightAge(string gt, int wi, double Bo)
         {
-            double A, A15;
-            A15 = 0;
+            double h, w13;
+            w13 = 0;
 
             for (int i = 3; i <= 30; i++)
             {
-                A = GetAgeHeightRatio(gt, i) * Bo;
-                if (A > 1.3)
+                h = GetAgeHeightRatio(gt, i) * Bo;
+                if (h > 1.3)
                 {
                     if (wi - i < 5)
                     {
-                        A15 = 5;
+                        w13 = 5;
                         break;
                     }
                     else
                     {
-                        A15 = wi - i;
+                        w13 = wi - i;
                         break;
                     }
 
                 }
             }
 
-            return (int)A15;
+            return (int)w13;
         }
 
         public static double GetDiameterRatio(string gt, int wp)
@@ -2718,7 +2718,7 @@ namespace modele
 
             double ws1,ws2, brd;
 
-            int wmg = 0;
+            int w13 = 0;
             double Bi = 0;
             double WH = 0;
             double Ws = 0;
@@ -2751,14 +2751,14 @@ namespace modele
 
                     Bi = Bonitacja(gat1, w1 + r, psp);
 
-                    wmg = GetSelectionAge(gat1, w1 + r, Bi);
+                    w13 = GetBreastHeightAge(gat1, w1 + r, Bi);
 
-                    Ws = WsD(gat1, wmg, Bi, psr);
+                    Ws = WsD(gat1, w13, Bi, psr);
                     WH = WsH(gat1, w1 + r, Bi, zg);
                     if (WH > 1.07) WH = 1.07;
                     if (WH < 1) WH = 1;
 
-                    geq = gamma(gat1, w1 + r, wmg, wmgs, Bi, zg, psr);
+                    geq = gamma(gat1, w1 + r, w13, wmgs, Bi, zg, psr);
 
                     Bi = omega(gat1, psr, Bi);
                 }
@@ -2853,7 +2853,7 @@ namespace modele
                     break;
             }
             d = a + (b - a) * (1 - Math.Sqrt(zg));
-            w13 = GetSelectionAge(gt, wi, Bi);
+            w13 = GetBreastHeightAge(gt, wi, Bi);
             d100 = d * GetDiameterRatio(gt, w13);
             double udz = 1;
             OdlOdp(gt, d100, out Odl, out Odp);
