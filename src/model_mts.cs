@@ -401,8 +401,8 @@ namespace modele
             taxDrzUpdateCmd.Parameters.Add(updateDrzPar);
             taxDrzUpdateCmd.Parameters.Add(updateDrzPar2);
 
-            double a, udz, bon, hg, ar;
-            int w, iain, ng;
+            double a, udz, bon, hg, nmax;
+            int w, ain, ng;
             string zw, zg, gat;
 
             double zag, d100, dom, nlp, nl, np, Odl, Odp;
@@ -437,14 +437,14 @@ namespace modele
                 zw = (Dr["zw"] != DBNull.Value) ? (string)Dr["zw"] : "";
                 zg = (Dr["zg"] != DBNull.Value) ? (string)Dr["zg"] : "";
 
-                iain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
+                ain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
                 ng = (Dr["nr_gat"] != DBNull.Value) ? (int)Dr["nr_gat"] : 0;
 
                 hg = (Dr["hg"] != DBNull.Value) ? (double)Dr["hg"] : 0;
 
                 zag = Zag(zw, zg);
-                ar = Nma(gat, w, bon);
-                nlp = (int)Math.Round((udz / 10) * zag * ar);
+                nmax = Nma(gat, w, bon);
+                nlp = (int)Math.Round((udz / 10) * zag * nmax);
 
                 Piersnice(gat, w, bon, zag, nlp, out d100, out dom, out nl, out np, out Odl, out Odp);
 
@@ -462,7 +462,7 @@ namespace modele
                 updateodppar.Value = Odp;
                 updatebonw.Value = bon;
 
-                updateDrzPar.Value = iain;
+                updateDrzPar.Value = ain;
                 updateDrzPar2.Value = ng;
 
                 taxDrzUpdateCmd.ExecuteNonQuery();
@@ -552,13 +552,13 @@ namespace modele
 
             int ain = 0;
             int w = 0, wg = 0;
-            double v = 0, zg = 0;
+            double ld_1ha = 0, zg = 0;
             double s1 = 0;
             int pvt = 0;
             int j = 0;
 
             string gat;
-            double w1;
+            double bonw;
 
             for (j = 0; j < 10; j++)
             {
@@ -577,8 +577,8 @@ namespace modele
                     ain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
                     w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                     gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
-                    v = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
-                    w1 = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
+                    ld_1ha = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
+                    bonw = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
 
                     if (ain != pvt)
                     {
@@ -596,11 +596,11 @@ namespace modele
                         pvt = ain;
                         // wiek panujący nowego wydzielenia - dopiero po zapisie poprzedniego
                         wg = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
-                        s1 = v / Nma(gat, w + j, w1);
+                        s1 = ld_1ha / Nma(gat, w + j, bonw);
 
                     }
                     else
-                        s1 = s1 + v / Nma(gat, w + j, w1);
+                        s1 = s1 + ld_1ha / Nma(gat, w + j, bonw);
                 }
 
                 zg = (s1 - (zg_e + 0.001 * (wg + j))) / (zg_e + 0.001 * (wg + j));
@@ -732,8 +732,8 @@ namespace modele
                     ain1 = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
                     w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                     string gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
-                    double v = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
-                    double w10 = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
+                    double ld_1ha = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
+                    double bonw = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
 
                     if (ain1 != ain)
                     {
@@ -751,12 +751,12 @@ namespace modele
                         // wiek panujący nowego wydzielenia - dopiero po zapisie poprzedniego
                         wa = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
 
-                        s1 = v / Nma(gat, w + j, w10);
+                        s1 = ld_1ha / Nma(gat, w + j, bonw);
 
                     }
                     else
 
-                        s1 = s1 + v / Nma(gat, w + j, w10);
+                        s1 = s1 + ld_1ha / Nma(gat, w + j, bonw);
 
                 }
 
@@ -833,7 +833,7 @@ namespace modele
             ldUpdCmd.Parameters.Add(updateainpar);
 
 
-            int ain = 0, wpr = 0, r1 = 0, r2 = 0, nmax = 0, nw = 0;
+            int ain = 0, wpr = 0, r1 = 0, r2 = 0, nmax = 0, ld = 0;
             double aa, zg, ptl, ldg, pdg, brp, pdp, pop, res;
             double sumptl = 0, sumpdg = 0;
             double zgt = 0, aat = 0;
@@ -849,10 +849,10 @@ namespace modele
                 int w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 int wg = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
                 string gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
-                double ldg_1ha = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
-                nw = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
-                double ldg_1ha2 = (Dr["ldg_1ha"] != DBNull.Value) ? (double)Dr["ldg_1ha"] : 0;
-                double w10 = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
+                double ld_1ha = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
+                ld = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
+                double ldg_1ha = (Dr["ldg_1ha"] != DBNull.Value) ? (double)Dr["ldg_1ha"] : 0;
+                double bonw = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
                 r1 = (Dr["r1"] != DBNull.Value) ? (int)Dr["r1"] : 0;
                 r2 = (Dr["r2"] != DBNull.Value) ? (int)Dr["r2"] : 0;
 
@@ -860,11 +860,11 @@ namespace modele
                 zg = (Dr["zag_g"] != DBNull.Value) ? (double)Dr["zag_g"] : 0;
                 nmax = (Dr["nmax"] != DBNull.Value) ? (int)Dr["nmax"] : 0;
 
-                ldg = ldg_1ha2 / ldg_1ha;
+                ldg = ldg_1ha / ld_1ha;
 
-                ptl = (Ndgg(gat, w + r1, w10) - Ndgg(gat, w + r2, w10)) * ldg;
+                ptl = (Ndgg(gat, w + r1, bonw) - Ndgg(gat, w + r2, bonw)) * ldg;
 
-                pdg = Ndgg(gat, w + r1, w10) * ldg * aa;
+                pdg = Ndgg(gat, w + r1, bonw) * ldg * aa;
 
                 if (ain1 != ain)
                 {
@@ -922,7 +922,7 @@ namespace modele
                     sumpdg = pdg;
                     ain = ain1;
 
-                    ldt = nw;
+                    ldt = ld;
                     zgt = zg;
                     nmaxt = nmax;
                     wpr = wg;
@@ -1130,7 +1130,7 @@ namespace modele
             int ain = 0;
             int wg, w;
             string gat;
-            double ldg, ld, ldg_1ha, we, w10, aa, v;
+            double ld_1ha, ld, zg, ldg_1ha, bonw, aa, ldg;
             double sumposldge = 0, sumpospow = 0;
 
             // Zerowanie posuszu  wydzieleniu tymczasowym
@@ -1148,14 +1148,14 @@ namespace modele
                 w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 wg = (Dr["wiekp"] != DBNull.Value) ? (int)Dr["wiekp"] : 0;
                 gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
-                ldg = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
-                we = (Dr["ldg_1ha"] != DBNull.Value) ? (double)Dr["ldg_1ha"] : 0;
-                w10 = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
+                ld_1ha = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
+                ldg_1ha = (Dr["ldg_1ha"] != DBNull.Value) ? (double)Dr["ldg_1ha"] : 0;
+                bonw = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
                 aa = (Dr["aa"] != DBNull.Value) ? (double)Dr["aa"] : 0;
 
-               v = we / ldg;
-                ld = (Nma(gat, w + r, w10) - Nma(gat, w + r + 1, w10)) * v * aa;
-                ldg_1ha = we / Nma(gat, w + r, w10);
+                ldg = ldg_1ha / ld_1ha;
+                ld = (Nma(gat, w + r, bonw) - Nma(gat, w + r + 1, bonw)) * ldg * aa;
+                zg = ldg_1ha / Nma(gat, w + r, bonw);
 
                 if (ain1 != ain)
                 {
@@ -1169,13 +1169,13 @@ namespace modele
                     }
 
                     sumpospow = ld;
-                    sumposldge = ldg_1ha;
+                    sumposldge = zg;
                     ain = ain1;
                 }
                 else
                 {
                     sumpospow = sumpospow + ld;
-                    sumposldge = sumposldge + ldg_1ha;
+                    sumposldge = sumposldge + zg;
                 }
 
             }
@@ -1929,9 +1929,9 @@ namespace modele
                 int ain1 = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
                 int w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 string gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
-                double ldg_1ha2 = (Dr["ldg_1ha"] != DBNull.Value) ? (double)Dr["ldg_1ha"] : 0;
-                double ldg_1ha = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
-                double w10 = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
+                double ldg_1ha = (Dr["ldg_1ha"] != DBNull.Value) ? (double)Dr["ldg_1ha"] : 0;
+                double ld_1ha = (Dr["ld_1ha"] != DBNull.Value) ? (double)Dr["ld_1ha"] : 0;
+                double bonw = (Dr["bonw"] != DBNull.Value) ? (double)Dr["bonw"] : 0;
 
                 if (ain1 != ain)
                 {
@@ -1945,14 +1945,14 @@ namespace modele
                     }
 
                     ain = ain1;
-                    zg = ldg_1ha2 / Nma(gat, w + r, w10);
-                    nmax = (int)Math.Round(Nma(gat, w + r, w10) * ldg_1ha2 / ldg_1ha);
+                    zg = ldg_1ha / Nma(gat, w + r, bonw);
+                    nmax = (int)Math.Round(Nma(gat, w + r, bonw) * ldg_1ha / ld_1ha);
 
                 }
                 else
                 {
-                    zg = zg + ldg_1ha2 / Nma(gat, w + r, w10);
-                    nmax = nmax + (int)Math.Round(Nma(gat, w + r, w10) * ldg_1ha2 / ldg_1ha);
+                    zg = zg + ldg_1ha / Nma(gat, w + r, bonw);
+                    nmax = nmax + (int)Math.Round(Nma(gat, w + r, bonw) * ldg_1ha / ld_1ha);
                 }
             }
 
@@ -2190,7 +2190,7 @@ namespace modele
 
         private static double Miazszosc(string gat, double d, double h, double Dx, double Hx)
         {
-            double pi = 0.00007853981633974483;
+            double pole1cm = 0.00007853981633974483;
             double A;
             if (d <= 3)
                 A = 0.55;
@@ -2269,7 +2269,7 @@ namespace modele
                     if (d < 7)
                         Nfm = 0;
                     else
-                        Nfm = (sqr(-0.123182 + 0.00917243 * d) + 4.39076E-05 * Math.Pow(d, 1.8962) * h) / (pi * d * d * h);
+                        Nfm = (sqr(-0.123182 + 0.00917243 * d) + 4.39076E-05 * Math.Pow(d, 1.8962) * h) / (pole1cm * d * d * h);
                     break;
                 case "MD":
                     if (d < 7)
@@ -2281,30 +2281,30 @@ namespace modele
                     if (d < 7)
                         Nfm = 0;
                     else
-                        Nfm = 0.0000528682 * Math.Pow(d, 1.86857) * h / (pi * d * d * h);
+                        Nfm = 0.0000528682 * Math.Pow(d, 1.86857) * h / (pole1cm * d * d * h);
                     break;
                 case "GB":
                     if (d < 7)
                         Nfm = 0;
                     if (d >= 7 && d <= 45)
-                        Nfm = sqr(-0.016008 + 0.006824 * d) * h / (pi * d * d * h);
+                        Nfm = sqr(-0.016008 + 0.006824 * d) * h / (pole1cm * d * d * h);
                     if (d > 45 && d <= 51)
-                        Nfm = (-1.47263 + 0.030648 * d + (-0.033182 + 0.002765 * d) * h) / (pi * d * d * h);
+                        Nfm = (-1.47263 + 0.030648 * d + (-0.033182 + 0.002765 * d) * h) / (pole1cm * d * d * h);
                     if (d > 51)
-                        Nfm = (-4.10794 + 0.0821111 * d + (0.068102 + 0.000784 * d) * h) / (pi * d * d * h);
+                        Nfm = (-4.10794 + 0.0821111 * d + (0.068102 + 0.000784 * d) * h) / (pole1cm * d * d * h);
                     break;
             }
 
-            double fpier;
+            double v;
 
-            fpier = pi * d * d * h * Nfm;
+            v = pole1cm * d * d * h * Nfm;
 
-            if (fpier < 0 || double.IsNaN(fpier) || double.IsInfinity(fpier))
+            if (v < 0 || double.IsNaN(v) || double.IsInfinity(v))
             {
-                fpier = 0;
+                v = 0;
             }
 
-            return fpier;
+            return v;
 
         }
 
@@ -2708,21 +2708,22 @@ namespace modele
 
             int ain, nr, w;
             int i = 0;
-            int w1 = 0, lda;
+            int w1 = 0, ld;
             string gat;
             string gat1="";
 
             double aa, zg;
-            double psp = 0;
-            double psr = 0;
+            double hg = 0;
+            double dg = 0;
 
-            double ws1,ws2, brd;
+            double s_d2,s_d2h, v;
 
             int w13 = 0;
             double Bi = 0;
             double WH = 0;
             double Ws = 0;
             double geq = 0;
+            double om = 0;
             int wmgs = 0;
 
             Dr = selDrzCmd.ExecuteReader();
@@ -2734,9 +2735,9 @@ namespace modele
                 gat = (Dr["gat"] != DBNull.Value) ? (string)Dr["gat"] : "";
                 w = (Dr["wiek"] != DBNull.Value) ? (int)Dr["wiek"] : 0;
                 aa = (Dr["aa"] != DBNull.Value) ? (double)Dr["aa"] : 0;
-                ws1 = (Dr["s_d2"] != DBNull.Value) ? (double)Dr["s_d2"] : 0;
-                ws2 = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
-                lda = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
+                s_d2 = (Dr["s_d2"] != DBNull.Value) ? (double)Dr["s_d2"] : 0;
+                s_d2h = (Dr["s_d2h"] != DBNull.Value) ? (double)Dr["s_d2h"] : 0;
+                ld = (Dr["ld"] != DBNull.Value) ? (int)Dr["ld"] : 0;
                 zg = (Dr["zag_g"] != DBNull.Value) ? (double)Dr["zag_g"] : 0;
                 double d = (Dr["d"] != DBNull.Value) ? (double)Dr["d"] : 0;
                 double h = (Dr["h"] != DBNull.Value) ? (double)Dr["h"] : 0;
@@ -2746,27 +2747,27 @@ namespace modele
                     i = ain;
                     gat1 = gat;
                     w1 = w;
-                    psp = ws1 != 0 ? ws2 / ws1 : 0;
-                    psr = lda != 0 ? Math.Sqrt(ws1 / lda) : 0;
+                    hg = s_d2 != 0 ? s_d2h / s_d2 : 0;
+                    dg = ld != 0 ? Math.Sqrt(s_d2 / ld) : 0;
 
-                    Bi = Bonitacja(gat1, w1 + r, psp);
+                    Bi = Bonitacja(gat1, w1 + r, hg);
 
                     w13 = GetBreastHeightAge(gat1, w1 + r, Bi);
 
-                    Ws = WsD(gat1, w13, Bi, psr);
+                    Ws = WsD(gat1, w13, Bi, dg);
                     WH = WsH(gat1, w1 + r, Bi, zg);
                     if (WH > 1.07) WH = 1.07;
                     if (WH < 1) WH = 1;
 
-                    geq = gamma(gat1, w1 + r, w13, wmgs, Bi, zg, psr);
+                    geq = gamma(gat1, w1 + r, w13, wmgs, Bi, zg, dg);
 
-                    Bi = omega(gat1, psr, Bi);
+                    om = omega(gat1, dg, Bi);
                 }
                 double dt, ht;
                 if (d < 7)
                     dt = d * WH;
                 else
-                    dt = d * Ws * (geq - Bi * (psr - d));
+                    dt = d * Ws * (geq - om * (dg - d));
 
                 if (dt < d)
                     dt = d;
@@ -2776,12 +2777,12 @@ namespace modele
                 ht = h * WH;
                 if (ht < h + 0.05) ht = h + 0.05;
 
-                brd = Miazszosc(gat1, dt, ht, psr, psp);
+                v = Miazszosc(gat1, dt, ht, dg, hg);
 
 
                 updateDpar.Value = dt;
                 updateHpar.Value = ht;
-                updateVpar.Value = brd;
+                updateVpar.Value = v;
                 updateainpar.Value = ain;
                 updatenrpar.Value = nr;
                 ldUpdCmd.ExecuteNonQuery();
