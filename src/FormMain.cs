@@ -20,7 +20,7 @@ namespace modele
     /// <summary>
     /// Podsumowanie informacji o FormMain.
     /// </summary>
-	public class  FormMain : System.Windows.Forms.Form
+	public class FormMain : Form
 	{
         /// <summary>
         /// Filled by Main before the form exists and read in FormMain_Load; an empty value means no
@@ -206,17 +206,17 @@ namespace modele
             
             // The step count and step names come from model_mts. The bar reaches 100 only after
             // the last step, e.g. with 4 steps step 3 reports (3/4)*100 = 75.
-            int steps = modele.model_mts.CalculateSteps();
+            int steps = model_mts.CalculateSteps();
             for (int step = 1; step <= steps; step++)
             {
                 // This runs on the worker thread, so the label update goes through Invoke and the
                 // worker waits until the UI thread has applied it.
-                SetCalculationStatus("Krok " + step + "/" + steps + " - " +  modele.model_mts.StepName(step)); 
+                SetCalculationStatus("Krok " + step + "/" + steps + " - " + model_mts.StepName(step)); 
                 // The worker is passed in, so the model code can report through the same
                 // ProgressChanged handler; a report with state 2 would move the small bar.
-                modele.model_mts.Calculate(step, conn, worker);
+                model_mts.Calculate(step, conn, worker);
 
-                double d = ((double) step / (double) steps);
+                double d = (double)step / steps;
                 worker.ReportProgress((int) (d * 100), USER_STATE);
 
                 // Cancellation is checked only between steps, so a step that has started always
@@ -449,9 +449,9 @@ namespace modele
             catch (Exception e)
             {
 
-                string error = e.Message.ToString(); // Message from the exception
+                string error = e.Message; // Message from the exception
                 Console.WriteLine("{0}", error);
-                System.Windows.Forms.MessageBox.Show(error, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(error, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -495,7 +495,7 @@ namespace modele
         {
             // Create Objects and Connect to MS Access database using OleDbConnection
             if (conn == null) conn = new OleDbConnection();
-            else if (conn.State == System.Data.ConnectionState.Open) conn.Close();
+            else if (conn.State == ConnectionState.Open) conn.Close();
 
             //Microsoft Jet 4.0 OLE DB Provider
             conn.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data source=" + dataBase; 
@@ -506,14 +506,14 @@ namespace modele
             }
             catch (OleDbException e)
             {
-                System.Windows.Forms.MessageBox.Show("Błąd połączenia z bazą danych. " + e.Message, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Błąd połączenia z bazą danych. " + e.Message, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
 
             // The file counts as a usable database only if the table f_arodes is present.
             if (!ExistsDataTable(conn, "f_arodes"))
             {
-                System.Windows.Forms.MessageBox.Show("Niewłaściwa baza danych. Brak tabeli 'f_arodes'.", "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Niewłaściwa baza danych. Brak tabeli 'f_arodes'.", "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // a rejected database is not kept open for the calculation
                 conn.Close();
                 return false;
@@ -549,7 +549,7 @@ namespace modele
 
         private void cmdClose_Click(object sender, System.EventArgs e)
         {
-            System.Windows.Forms.Application.Exit();
+            Application.Exit();
         }
 
         /// <summary>

@@ -557,11 +557,11 @@ namespace modele
                     rand2 = rng.Next(65536) / 65536.0;
                     if (IsOdd(t))
                     {
-                        normal = (Math.Sqrt((-2.0) * Math.Log(rand1)) * Math.Cos(6.283185307179586 * rand2));
+                        normal = Math.Sqrt(-2.0 * Math.Log(rand1)) * Math.Cos(2 * Math.PI * rand2);
                     }
                     else
                     {
-                        normal = (Math.Sqrt((-2.0) * Math.Log(rand1)) * Math.Sin(6.283185307179586 * rand2));
+                        normal = Math.Sqrt(-2.0 * Math.Log(rand1)) * Math.Sin(2 * Math.PI * rand2);
                     }
                     if (normal > 3.0)
                     {
@@ -664,11 +664,11 @@ namespace modele
                         rand2 = rng.Next(65536) / 65536.0;
                         if (IsOdd(t2))
                         {
-                            normal = (Math.Sqrt((-2.0) * Math.Log(rand1)) * Math.Cos(6.283185307179586 * rand2));
+                            normal = Math.Sqrt(-2.0 * Math.Log(rand1)) * Math.Cos(2 * Math.PI * rand2);
                         }
                         else
                         {
-                            normal = (Math.Sqrt((-2.0) * Math.Log(rand1)) * Math.Sin(6.283185307179586 * rand2));
+                            normal = Math.Sqrt(-2.0 * Math.Log(rand1)) * Math.Sin(2 * Math.PI * rand2);
                         }
                         if (normal > 3.0)
                         {
@@ -782,11 +782,11 @@ namespace modele
                         rand2 = rng.Next(65536) / 65536.0;
                         if (IsOdd(t6))
                         {
-                            normal = (Math.Sqrt((-2.0) * Math.Log(rand1)) * Math.Cos(6.283185307179586 * rand2));
+                            normal = Math.Sqrt(-2.0 * Math.Log(rand1)) * Math.Cos(2 * Math.PI * rand2);
                         }
                         else
                         {
-                            normal = (Math.Sqrt((-2.0) * Math.Log(rand1)) * Math.Sin(6.283185307179586 * rand2));
+                            normal = Math.Sqrt(-2.0 * Math.Log(rand1)) * Math.Sin(2 * Math.PI * rand2);
                         }
                         if (normal > 3.0)
                         {

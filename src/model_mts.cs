@@ -259,7 +259,7 @@ namespace modele
             for (i = 0; i < count; i++)
             {
                 r = (double)(i + 1) / count;
-                worker.ReportProgress((int)((r) * 100), USER_STATE);
+                worker.ReportProgress((int)(r * 100), USER_STATE);
 
                 cmd.CommandText = sqlquery[i];
                 try
@@ -274,7 +274,7 @@ namespace modele
             for (i = 0; i < count; i++)
             {
                 r = (double)(i + 1) / count;
-                worker.ReportProgress((int)((r) * 100), USER_STATE);
+                worker.ReportProgress((int)(r * 100), USER_STATE);
                 cmd.CommandText = sqlcreate[i];
                 cmd.ExecuteNonQuery();
 
@@ -330,8 +330,8 @@ namespace modele
 
                 if (i % 100 == 0)
                 {
-                    ProgressStep = (double)i / (double)count;
-                    worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                    ProgressStep = (double)i / count;
+                    worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
                 }
 
                 ain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
@@ -345,7 +345,7 @@ namespace modele
                 updateTax1Par.Value = Bonitacja(gatP, w, h);
 
                 // Obliczenie wieku zwiazania - "a"
-                ar = (double)((double)w / 2000);
+                ar = w / 2000.0;
                 if (ar > 0.05)
                     ar = 0.05;
                 if (ar < 0.005)
@@ -424,8 +424,8 @@ namespace modele
 
                 if (i % 100 == 0)
                 {
-                    ProgressStep = (double)i / (double)count;
-                    worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                    ProgressStep = (double)i / count;
+                    worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
                 }
 
                 a = Dr["a"] != DBNull.Value ? (double)Dr["a"] : 0;
@@ -564,7 +564,7 @@ namespace modele
             {
                 // Obsługa paska postępu
                 double ProgressStep = (double)(j + 1) / 10;
-                worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
 
                 // wyznaczenie zag_g w bieżącym roku j
                 Dr = psCmd.ExecuteReader();
@@ -715,8 +715,8 @@ namespace modele
             for (int j = 0; j < 10; j++)
             {
                  // Obsługa paska postępu
-                ProgressStep = (double)(j + 1) / (double)10;
-                worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                ProgressStep = (double)(j + 1) / 10;
+                worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
 
                 // Zerowanie zagęszczenia
                 cmd.CommandText = "UPDATE m_tax SET pil = 0;";
@@ -1343,8 +1343,8 @@ namespace modele
             for (int i = 0; i < count; i++)
             {
                 // Obsługa paska postępu
-                ProgressStep = (double)(i + 1) / (double)count;
-                worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                ProgressStep = (double)(i + 1) / count;
+                worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
 
                 if ((FormMain.nrObr == 0 && i == 3) || (FormMain.nrObr > 0 && i == 4))
                 {
@@ -1425,14 +1425,14 @@ namespace modele
 
                 if (i % 100 == 0)
                 {
-                    ProgressStep = (double)i / (double)count;
-                    worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                    ProgressStep = (double)i / count;
+                    worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
                 }
 
                 ain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
                 aa = (Dr["sample_size"] != DBNull.Value) ? (int)Dr["sample_size"] : 0;
 
-                updateTaxaa.Value = (double)(aa / 10000);
+                updateTaxaa.Value = aa / 10000;
                 updateTaxain.Value = ain;
                 taxUpdateCmd.ExecuteNonQuery();
 
@@ -2351,9 +2351,9 @@ namespace modele
 
                 double nor;
                 if (IsOdd(nr))
-                    nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Cos(2 * Math.PI * g);
+                    nor = Math.Sqrt(-2 * Math.Log(f)) * Math.Cos(2 * Math.PI * g);
                 else
-                    nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Sin(2 * Math.PI * g);
+                    nor = Math.Sqrt(-2 * Math.Log(f)) * Math.Sin(2 * Math.PI * g);
 
                 // obliczenie C dla drzewa
                 double aa = (std == 0) ? 0 : (pok * pok * poh - mean) / std;
@@ -2428,9 +2428,9 @@ namespace modele
 
                 double nor;
                 if (IsOdd(nr))
-                    nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Cos(2 * Math.PI * g);
+                    nor = Math.Sqrt(-2 * Math.Log(f)) * Math.Cos(2 * Math.PI * g);
                 else
-                    nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Sin(2 * Math.PI * g);
+                    nor = Math.Sqrt(-2 * Math.Log(f)) * Math.Sin(2 * Math.PI * g);
 
                 if (nor > 3) nor = 3;
                 if (nor < -3) nor = -3;
@@ -3006,12 +3006,12 @@ namespace modele
             else if (a <= 0 && b <= 0)
             {
                 if (a < b)
-                    PK = (erf((-a)) - erf((-b))) / 2;
+                    PK = (erf(-a) - erf(-b)) / 2;
                 else
-                    PK = (erf((-b)) - erf((-a))) / 2;
+                    PK = (erf(-b) - erf(-a)) / 2;
             }
             else
-                PK = (erf((Math.Abs(a))) + erf((Math.Abs(b)))) / 2;
+                PK = (erf(Math.Abs(a)) + erf(Math.Abs(b))) / 2;
 
 
             return PK;
@@ -3144,8 +3144,8 @@ namespace modele
 
                     if (i1 % 100 == 0)
                     {
-                        double ProgressStep = (double)i1 / (double)count;
-                        worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                        double ProgressStep = (double)i1 / count;
+                        worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
                     }
 
                     ain = (Dr["arodes_int_num"] != DBNull.Value) ? (int)Dr["arodes_int_num"] : 0;
@@ -3183,9 +3183,9 @@ namespace modele
                         g = rnd.NextDouble();
 
                         if (IsOdd(t))
-                            nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Cos(2 * Math.PI * g);
+                            nor = Math.Sqrt(-2 * Math.Log(f)) * Math.Cos(2 * Math.PI * g);
                         else
-                            nor = Math.Sqrt(-2 * System.Math.Log(f)) * Math.Sin(2 * Math.PI * g);
+                            nor = Math.Sqrt(-2 * Math.Log(f)) * Math.Sin(2 * Math.PI * g);
 
                         if (nor > 3) nor = 3;
                         if (nor < -3) nor = -3;
@@ -3302,7 +3302,7 @@ namespace modele
 
             if (Hx < 1.4) Hx = 1.4;
 
-            al = Dx / (Math.Sqrt(Hx - 1.3)) - be * Dx;
+            al = Dx / Math.Sqrt(Hx - 1.3) - be * Dx;
         }
 
         private static void OdWys(string gat, double Dx, double Hx, out double ohd)
@@ -3591,11 +3591,11 @@ namespace modele
         private static int Ok(int wi)
         {
             int rest = 10;
-            if (wi < 70.0) rest = 9;
-            if (wi < 61.0) rest = 8;
-            if (wi < 53.0) rest = 7;
-            if (wi < 46.0) rest = 6;
-            if (wi < 40.0) rest = 5;
+            if (wi < 70) rest = 9;
+            if (wi < 61) rest = 8;
+            if (wi < 53) rest = 7;
+            if (wi < 46) rest = 6;
+            if (wi < 40) rest = 5;
             return rest;
         }
 

@@ -50,8 +50,8 @@ namespace modele
             for (int i = 0; i < count; i++)
             {
                 // Obsługa paska postępu
-                ProgressStep = (double)(i + 1) / (double)count;
-                worker.ReportProgress((int)((ProgressStep) * 100), USER_STATE);
+                ProgressStep = (double)(i + 1) / count;
+                worker.ReportProgress((int)(ProgressStep * 100), USER_STATE);
 
                 cmd.CommandText = sqlseq[i];
                 cmd.ExecuteNonQuery();
