@@ -229,27 +229,27 @@ namespace modele
             return true;
         }
 
-        private delegate void SetProgressDelegate(int value, int progress);
+        private delegate void SetProgressDelegate(int value, int state);
         
         /// <summary>
-        /// On the UI thread it sets the bar chosen by progress (1 big, 2 small). A value above the
-        /// bar's Maximum is ignored, as is any other progress state.
+        /// On the UI thread it sets the bar chosen by state (1 big, 2 small). A value above the
+        /// bar's Maximum is ignored, as is any other state.
         /// </summary>
-        private void SetCalculationProgres(int value, int progress)
+        private void SetCalculationProgres(int value, int state)
         {
             if (this.InvokeRequired)
             {
                 SetProgressDelegate d = new SetProgressDelegate(SetCalculationProgres);
-                this.Invoke(d, new object[] { value, progress });
+                this.Invoke(d, new object[] { value, state });
             }
             else
             {
-                if (progress == 1) // Duzy krok
+                if (state == 1) // Duzy krok
                 {
                     if (value <= this.pbCalculationBigStep.Maximum)
                         this.pbCalculationBigStep.Value = value;
                 }
-                else if (progress == 2) // Maly krok
+                else if (state == 2) // Maly krok
                 {
                     if (value <= this.pbCalculationSmallStep.Maximum)
                         this.pbCalculationSmallStep.Value = value;

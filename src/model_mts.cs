@@ -2511,69 +2511,69 @@ namespace modele
 
         private static void Obroty(OleDbConnection conn, BackgroundWorker worker)
         {
-            double count = 1.2;
+            double podkrokiNaProcent = 1.2;
 
             for (int obr = 1; obr <= 10; obr++)
             {
                 //  LdPos  -   Wyznaczenie liczby drzew przeznaczonych do posuszu w danym roku
                 LdPos(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 1 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 1 / podkrokiNaProcent), USER_STATE);
 
                 // OblWskCw - Właściwe obliczenie współczynnika cech drzew uwzgl. w powierzchini
                 OblWskCw(conn);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 2 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 2 / podkrokiNaProcent), USER_STATE);
 
                 // DrzPos  - Wybór drzew przeznaczonych do posuszony
                 DrzPos(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 3 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 3 / podkrokiNaProcent), USER_STATE);
 
                 // sumPowPr - Wyliczenie właściwych sumy dla gatunków i powierzchni
                 sumPowPr(conn);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 4 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 4 / podkrokiNaProcent), USER_STATE);
 
                 // OblZag - Obliczenie stanu zagęszczenia 
                 OblZag(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 5 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 5 / podkrokiNaProcent), USER_STATE);
 
                 // LDWyc - Wyliczenie liczby drzew przeznaczonych na prześwietlenie i pielęgnowanie 
                 LdWyc(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 6 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 6 / podkrokiNaProcent), USER_STATE);
 
                 // OblWskC - Obliczenie współczynników cech drzew uwzględnionych w powierzchni - uwzględnienie rozrzutu wokół wartości średnich 
                 OblWskC(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 7 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 7 / podkrokiNaProcent), USER_STATE);
 
                 // PanOpan - Określenie proporcji poszczególnych tendencji w pielęgnowaniu drzewostanu
                 PanOpan(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 8 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 8 / podkrokiNaProcent), USER_STATE);
 
                 // DrzWyc - Wytypowanie tendencji w danym roku na poszczególnych drzewach
                 DrzWyc(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 9 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 9 / podkrokiNaProcent), USER_STATE);
 
                 // sumPowPr - Wyliczenie właściwych sum dla gatunków i powierzchni
                 sumPowPr(conn);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 10 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 10 / podkrokiNaProcent), USER_STATE);
 
                 // OblZag - Obliczenie stanu zagęszczenia 
                 OblZag(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 11 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 11 / podkrokiNaProcent), USER_STATE);
 
                 // Przyrost - obliczenie przyrostu na postawie zaproponowanej wyżej tendencji
                 Przyrost(conn, obr);
                 //  Obsługa paska postępu
-                worker.ReportProgress((int)((obr - 1) * 10 + 12 / count), USER_STATE);
+                worker.ReportProgress((int)((obr - 1) * 10 + 12 / podkrokiNaProcent), USER_STATE);
             }
 
         }
