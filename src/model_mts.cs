@@ -1809,7 +1809,7 @@ namespace modele
         {
             int Nmg;
             double a, b, e, f, h, i, nbwm;
-            double wqzm = wi, we = 1.1;
+            double w = wi, we = 1.1;
             a = Math.Pow(Bi, -0.1) - 1 - (Bi - 34) / 20;
             b = 0.0085 * Math.Sqrt(Bi);
 
@@ -1872,10 +1872,10 @@ namespace modele
             f = 2 * e;
             h = a + b * f;
 
-            if (wqzm < f)
-                i = we + (h - we) / (f * f) * wqzm * wqzm;
+            if (w < f)
+                i = we + (h - we) / (f * f) * w * w;
             else
-                i = a + b * wqzm;
+                i = a + b * w;
 
             if (gt == "MD")
                 Nmg = (int)Math.Round(100 / i);
@@ -1970,9 +1970,9 @@ namespace modele
 
         private static double Ndgg(string gt, int wi, double Bi)
         {
-            double zgm = wi, zgqs;
+            double w = wi, i;
             double we = 1.9, a = 9 / Math.Sqrt(Bi) - 1, b = 0.008 + 0.0014 * Bi;
-            double c, d, e, ldgtp;
+            double c, d, e, n;
 
             switch (gt)
             {
@@ -2031,22 +2031,22 @@ namespace modele
             c = (we - a) / b;
             d = 2 * c;
             e = a + b * d;
-            if (zgm < d)
+            if (w < d)
             {
-                zgqs = we + (e - we) / (d * d) * zgm * zgm;
+                i = we + (e - we) / (d * d) * w * w;
             }
             else
             {
-                zgqs = a + b * zgm;
+                i = a + b * w;
             }
 
             if (gt == "MD")
-                ldgtp = 100 / zgqs;
+                n = 100 / i;
             else if (gt == "DG")
-                ldgtp = 0.8 * sqr(100 / zgqs);
+                n = 0.8 * sqr(100 / i);
             else
-                ldgtp = sqr(100 / zgqs);
-            return ldgtp;
+                n = sqr(100 / i);
+            return n;
         }
 
         private static double gamma(string gt, int wi, int w1, int delta, double Bi, double Za, double d100)
@@ -3365,7 +3365,7 @@ namespace modele
         {
             double e1 = 0;
             double e2 = 0;
-            double Nfm = 0, Nm, Vdd, VMg;
+            double a = 0, Nm, b, v;
             bool blnTS;
             blnTS = (strTS == "BWG" || strTS == "LŁG" || strTS == "BGB" || strTS == "BGŚW" || strTS == "BGW" || strTS == "BMGB"
                 || strTS == "BMGŚW" || strTS == "BMGW" || strTS == "LGŚW" || strTS == "LGW" || strTS == "LMGŚW" || strTS == "LMGW"
@@ -3439,66 +3439,66 @@ namespace modele
             }
 
             Nm = e1 * e2;
-            VMg = 0.00007853981633974483 * Math.Pow(d, 2) * h * Nm;
+            v = 0.00007853981633974483 * Math.Pow(d, 2) * h * Nm;
 
             if (d >= 7)
                 switch (SpeciesCd)
                 {
                     case "MD":
-                        Nfm = -0.00202663 + 0.000351243 * d;
-                        Vdd = 1.10305 + 0.0938913 * Math.Log(d);
-                        VMg = Nfm * Math.Pow(h, Vdd);
+                        a = -0.00202663 + 0.000351243 * d;
+                        b = 1.10305 + 0.0938913 * Math.Log(d);
+                        v = a * Math.Pow(h, b);
                         break;
 
                     case "OS":
-                        Vdd = 0.0000529644 * Math.Pow(d, 1.88236);
+                        b = 0.0000529644 * Math.Pow(d, 1.88236);
                         if (d > 40)
-                            Nfm = -0.729897 + 0.115514 * Math.Sqrt(d);
-                        else Nfm = 0;
-                        VMg = Nfm + Vdd * h;
+                            a = -0.729897 + 0.115514 * Math.Sqrt(d);
+                        else a = 0;
+                        v = a + b * h;
                         break;
 
                     case "GB":
                         if (d <= 45)
                         {
-                            Nfm = 0;
-                            Vdd = Math.Pow(-0.016008 + 0.006824 * d, 2);
+                            a = 0;
+                            b = Math.Pow(-0.016008 + 0.006824 * d, 2);
                         }
                         else
                         {
                             if (d <= 51)
                             {
-                                Nfm = -1.47263 + 0.030648 * d;
-                                Vdd = -0.033182 + 0.002765 * d;
+                                a = -1.47263 + 0.030648 * d;
+                                b = -0.033182 + 0.002765 * d;
                             }
                             else
                             {
-                                Nfm = -4.10794 + 0.082111 * d;
-                                Vdd = 0.068102 + 0.000784 * d;
+                                a = -4.10794 + 0.082111 * d;
+                                b = 0.068102 + 0.000784 * d;
                             }
                         }
-                        VMg = Nfm + Vdd * h;
+                        v = a + b * h;
                         break;
 
                     case "TP":
-                        Nfm = Math.Pow(-0.123182 + 0.00917243 * d, 2);
-                        Vdd = 0.0000439076 * Math.Pow(d, 1.8962);
-                        VMg = Nfm + Vdd * h;
+                        a = Math.Pow(-0.123182 + 0.00917243 * d, 2);
+                        b = 0.0000439076 * Math.Pow(d, 1.8962);
+                        v = a + b * h;
                         break;
 
                     case "LP":
-                        Vdd = 0.0000545466 * Math.Pow(d, 1.85815);
+                        b = 0.0000545466 * Math.Pow(d, 1.85815);
                         if (d > 35)
-                            Nfm = Math.Pow(-0.532622 + 0.0163865 * d, 2);
-                        else Nfm = 0;
-                        VMg = Nfm + Vdd * h;
+                            a = Math.Pow(-0.532622 + 0.0163865 * d, 2);
+                        else a = 0;
+                        v = a + b * h;
                         break;
                 }
-            else VMg = 0;
+            else v = 0;
 
-            if (VMg < 0) VMg = 0;
+            if (v < 0) v = 0;
 
-            return VMg;
+            return v;
         }
 
 
